@@ -397,7 +397,7 @@ namespace Aurigma.PhotoEditor
             }
             // Reverses the getter: blocks are matched to model effects by Id rather than position,
             // so a saved string survives changes to effect order. Effects with no block get
-            // "false","0". The two header entries are not copied back into Args.
+            // "false","0". The two header entries are copied back first.
             set
             {
                 JavaScriptSerializer oSerializer = new JavaScriptSerializer();
@@ -432,6 +432,8 @@ namespace Aurigma.PhotoEditor
                 }
 
                 List<String> resultArgs = new List<string>();
+                resultArgs.Add(value_backup[0]);
+                resultArgs.Add(value_backup[1]);
                 for (int i = 0; i < elements.Count; i++)
                 {
                     int effectIndex = -1;

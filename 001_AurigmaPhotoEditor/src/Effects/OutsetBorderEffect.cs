@@ -3,7 +3,6 @@ using System.Collections;
 
 using Aurigma.GraphicsMill;
 using Aurigma.GraphicsMill.Drawing;
-using Aurigma.GraphicsMill.AjaxControls.PhotoEditor.Effects;
 using C = Aurigma.GraphicsMill.Drawing;
 
 namespace Aurigma.PhotoEditor.Effects

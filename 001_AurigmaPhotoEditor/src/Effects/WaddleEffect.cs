@@ -2,7 +2,6 @@ using System.Collections;
 
 using Aurigma.GraphicsMill;
 using Aurigma.GraphicsMill.Transforms;
-using Aurigma.GraphicsMill.AjaxControls.PhotoEditor.Effects;
 
 namespace Aurigma.PhotoEditor.Effects
 {

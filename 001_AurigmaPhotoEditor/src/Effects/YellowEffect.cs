@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using Aurigma.GraphicsMill;
 using Aurigma.GraphicsMill.Transforms;
 using System.Collections;
-using Aurigma.GraphicsMill.AjaxControls.VectorImage;
 
 namespace Aurigma.PhotoEditor.Effects
 {
