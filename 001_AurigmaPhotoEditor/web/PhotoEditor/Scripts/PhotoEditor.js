@@ -1,7 +1,8 @@
 Type.registerNamespace('PhotoEditor');
 Type.registerNamespace('PhotoEditor.Effects');
 
-// Defines a client class with get_/set_ accessors for the descriptor's properties; _load runs on Sys.Application load.
+// Defines a client class with get_/set_ accessors for the descriptor's properties; _init runs in initialize and
+// _load on Sys.Application load.
 PhotoEditor._class = function (name, base, props, proto) {
     var t = function (e) { t.initializeBase(this, e ? [e] : null); }, p = name.split('.'), o = window;
     for (var i = 0; i < p.length - 1; i++) o = o[p[i]];
@@ -13,6 +14,7 @@ PhotoEditor._class = function (name, base, props, proto) {
     });
     proto.initialize = function () {
         t.callBaseMethod(this, 'initialize');
+        if (this._init) this._init();
         if (this._load) Sys.Application.add_load(Function.createDelegate(this, this._load));
     };
     t.registerClass(name, base);

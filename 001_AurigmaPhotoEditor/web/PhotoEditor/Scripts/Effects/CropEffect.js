@@ -1,16 +1,11 @@
 Type.registerNamespace('PhotoEditor.Effects');
 
-PhotoEditor.Effects.CropEffect = function() {
-    PhotoEditor.Effects.CropEffect.initializeBase(this);
-    this._format = -1;
-    this._portrait = false;
-    this._active = false;
-};
-
-PhotoEditor.Effects.CropEffect.prototype = {
-    initialize: function() {
-        PhotoEditor.Effects.CropEffect.callBaseMethod(this, 'initialize');
-        Sys.Application.add_load(Function.createDelegate(this, this._load));
+PhotoEditor._class('PhotoEditor.Effects.CropEffect', Sys.Component,
+    '_controllerId buttonIds renderGroups captionIds widths heights proportionals _albumButtonId _albumCaptionId _portraitButtonId _portraitCaptionId _applyButtonId _cancelButtonId', {
+    _init: function() {
+        this._format = -1;
+        this._portrait = false;
+        this._active = false;
         for (var i = 0; i < this.buttonIds.length; i++)
             this._click([this.buttonIds[i], this.captionIds[i]], this._onFormat, i);
         this._click([this._albumButtonId, this._albumCaptionId], this._onOrientation, false);
@@ -96,7 +91,7 @@ PhotoEditor.Effects.CropEffect.prototype = {
         var ids = this.buttonIds.concat([this._albumButtonId, this._portraitButtonId]);
         for (var i = 0; i < ids.length; i++) {
             var on = i < this.buttonIds.length ? i == this._format : (i == this.buttonIds.length) != this._portrait;
-            Sys.UI.DomElement[on ? 'addCssClass' : 'removeCssClass']($get(ids[i]), 'Selected');
+            PhotoEditor._mark($get(ids[i]), on);
         }
     },
 
@@ -106,17 +101,6 @@ PhotoEditor.Effects.CropEffect.prototype = {
         this._format = -1;
         this._mark();
     }
-};
-
-(function(p, names) {
-    for (var i = 0; i < names.length; i++) (function(n) {
-        p['get_' + n] = function() { return this[n]; };
-        p['set_' + n] = function(v) { this[n] = v; };
-    })(names[i]);
-})(PhotoEditor.Effects.CropEffect.prototype, ['_controllerId', 'buttonIds', 'renderGroups', 'captionIds', 'widths',
-    'heights', 'proportionals', '_albumButtonId', '_albumCaptionId', '_portraitButtonId', '_portraitCaptionId',
-    '_applyButtonId', '_cancelButtonId']);
-
-PhotoEditor.Effects.CropEffect.registerClass('PhotoEditor.Effects.CropEffect', Sys.Component);
+});
 
 if (typeof(Sys) !== 'undefined') Sys.Application.notifyScriptLoaded();

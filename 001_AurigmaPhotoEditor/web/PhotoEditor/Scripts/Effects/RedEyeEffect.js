@@ -1,17 +1,12 @@
 Type.registerNamespace('PhotoEditor.Effects');
 
 // Steps: 0 choose effect, 1 select face, 2 choose removal mode, 3 manual mode.
-PhotoEditor.Effects.RedEyeEffect = function() {
-    PhotoEditor.Effects.RedEyeEffect.initializeBase(this);
-    this._fragments = [];
-    this._redo = [];
-    this._base = 0;
-};
-
-PhotoEditor.Effects.RedEyeEffect.prototype = {
-    initialize: function() {
-        PhotoEditor.Effects.RedEyeEffect.callBaseMethod(this, 'initialize');
-        Sys.Application.add_load(Function.createDelegate(this, this._load));
+PhotoEditor._class('PhotoEditor.Effects.RedEyeEffect', Sys.Component,
+    '_controllerId renderGroups _redEyeButtonId _clearButtonId _chooseEffectId _selectFaceId _chooseRemovalModeId _manualModeId _buttonNextId _buttonYesId _buttonNoId _buttonUndoId _buttonRedoId _buttonFinishId _manualWarning', {
+    _init: function() {
+        this._fragments = [];
+        this._redo = [];
+        this._base = 0;
         var b = [[this._redEyeButtonId, this._onStart], [this._buttonNextId, this._onNext], [this._buttonYesId, this._onYes],
             [this._buttonNoId, this._onNo], [this._buttonUndoId, this._onUndo], [this._buttonRedoId, this._onRedo],
             [this._buttonFinishId, this._onYes], [this._clearButtonId, this._onClear]];
@@ -105,17 +100,6 @@ PhotoEditor.Effects.RedEyeEffect.prototype = {
         this._redo = [];
         this._show(0);
     }
-};
-
-(function(p, names) {
-    for (var i = 0; i < names.length; i++) (function(n) {
-        p['get_' + n] = function() { return this[n]; };
-        p['set_' + n] = function(v) { this[n] = v; };
-    })(names[i]);
-})(PhotoEditor.Effects.RedEyeEffect.prototype, ['_controllerId', 'renderGroups', '_redEyeButtonId', '_clearButtonId',
-    '_chooseEffectId', '_selectFaceId', '_chooseRemovalModeId', '_manualModeId', '_buttonNextId', '_buttonYesId',
-    '_buttonNoId', '_buttonUndoId', '_buttonRedoId', '_buttonFinishId', '_manualWarning']);
-
-PhotoEditor.Effects.RedEyeEffect.registerClass('PhotoEditor.Effects.RedEyeEffect', Sys.Component);
+});
 
 if (typeof(Sys) !== 'undefined') Sys.Application.notifyScriptLoaded();

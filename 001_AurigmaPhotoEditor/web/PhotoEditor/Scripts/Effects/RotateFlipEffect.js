@@ -1,15 +1,10 @@
 Type.registerNamespace('PhotoEditor.Effects');
 
-PhotoEditor.Effects.RotateFlipEffect = function() {
-    PhotoEditor.Effects.RotateFlipEffect.initializeBase(this);
-    this._rotation = 0;
-    this._flip = false;
-};
-
-PhotoEditor.Effects.RotateFlipEffect.prototype = {
-    initialize: function() {
-        PhotoEditor.Effects.RotateFlipEffect.callBaseMethod(this, 'initialize');
-        Sys.Application.add_load(Function.createDelegate(this, this._load));
+PhotoEditor._class('PhotoEditor.Effects.RotateFlipEffect', Sys.Component,
+    '_controllerId _rotateLeftButtonId _rotateLeftCaptionId _rotateRightButtonId _rotateRightCaptionId _flipVerticalButtonId _flipVerticalCaptionId _flipHorizontalButtonId _flipHorizontalCaptionId', {
+    _init: function() {
+        this._rotation = 0;
+        this._flip = false;
         // Each button gives [rotation steps of 90 degrees clockwise, flip]; after a flip the
         // rotation runs the other way.
         var b = [['_rotateLeft', -1, 0], ['_rotateRight', 1, 0], ['_flipVertical', 2, 1], ['_flipHorizontal', 0, 1]];
@@ -37,17 +32,6 @@ PhotoEditor.Effects.RotateFlipEffect.prototype = {
         this._rotation = m ? Math.max(0, ['None', '90', '180', '270'].indexOf(m[1])) : 0;
         this._flip = !!m && m[2] == 'X';
     }
-};
-
-(function(p, names) {
-    for (var i = 0; i < names.length; i++) (function(n) {
-        p['get_' + n] = function() { return this[n]; };
-        p['set_' + n] = function(v) { this[n] = v; };
-    })(names[i]);
-})(PhotoEditor.Effects.RotateFlipEffect.prototype, ['_controllerId', '_rotateLeftButtonId', '_rotateLeftCaptionId',
-    '_rotateRightButtonId', '_rotateRightCaptionId', '_flipVerticalButtonId', '_flipVerticalCaptionId',
-    '_flipHorizontalButtonId', '_flipHorizontalCaptionId']);
-
-PhotoEditor.Effects.RotateFlipEffect.registerClass('PhotoEditor.Effects.RotateFlipEffect', Sys.Component);
+});
 
 if (typeof(Sys) !== 'undefined') Sys.Application.notifyScriptLoaded();

@@ -1,13 +1,8 @@
 Type.registerNamespace('PhotoEditor.Effects');
 
-PhotoEditor.Effects.TimeStampEffect = function() {
-    PhotoEditor.Effects.TimeStampEffect.initializeBase(this);
-};
-
-PhotoEditor.Effects.TimeStampEffect.prototype = {
-    initialize: function() {
-        PhotoEditor.Effects.TimeStampEffect.callBaseMethod(this, 'initialize');
-        Sys.Application.add_load(Function.createDelegate(this, this._load));
+PhotoEditor._class('PhotoEditor.Effects.TimeStampEffect', Sys.Component,
+    '_controllerId _buttonId _captionId _yearId _monthId _dayId _colorId', {
+    _init: function() {
         this._box = $get(this._buttonId);
         this._selects = [$get(this._yearId), $get(this._monthId), $get(this._dayId), $get(this._colorId)];
         var send = Function.createDelegate(this, this._send);
@@ -32,16 +27,6 @@ PhotoEditor.Effects.TimeStampEffect.prototype = {
         this._box.checked = enabled;
         for (var i = 0; enabled && values.length == 4 && i < 4; i++) this._selects[i].value = values[i];
     }
-};
-
-(function(p, names) {
-    for (var i = 0; i < names.length; i++) (function(n) {
-        p['get_' + n] = function() { return this[n]; };
-        p['set_' + n] = function(v) { this[n] = v; };
-    })(names[i]);
-})(PhotoEditor.Effects.TimeStampEffect.prototype, ['_controllerId', '_buttonId', '_captionId', '_yearId', '_monthId',
-    '_dayId', '_colorId']);
-
-PhotoEditor.Effects.TimeStampEffect.registerClass('PhotoEditor.Effects.TimeStampEffect', Sys.Component);
+});
 
 if (typeof(Sys) !== 'undefined') Sys.Application.notifyScriptLoaded();
