@@ -126,5 +126,34 @@ namespace PhotoEditor.Tests
             Apply(new ColorCorrectionEffect(), bitmap, 1, options);
             Assert.Equal(changed, !before.SequenceEqual(Pixels(bitmap)));
         }
+
+        // Two red discs just inside the face rectangle of a 200x100 bitmap;
+        // the fragment is in preview coordinates at resizeFactor 2.
+        [Theory]
+        [InlineData("Auto|26|17|48|16", false)]
+        [InlineData("Manual|26|17|48|16|30|25", true)]
+        public void RedEyeClearsTheDiscsInsideTheScaledFace(string fragment, bool secondStaysRed)
+        {
+            Func<int, int, int, bool> inDisc = (x, y, cx) => (x - cx) * (x - cx) + (y - 50) * (y - 50) <= 16;
+            Bitmap bitmap = Make(200, 100, (x, y) => inDisc(x, y, 60) || inDisc(x, y, 140) ? Color.FromArgb(200, 30, 30) : Color.FromArgb(120, 100, 90));
+            Apply(new RedEyeEffect(), bitmap, 2, fragment);
+            int[] p = Pixels(bitmap);
+            Func<int, bool> red = c => (c >> 16 & 255) > 1.6 * Math.Max(c >> 8 & 255, c & 255);
+            Assert.DoesNotContain(p.Where((c, i) => inDisc(i % 200, i / 200, 60)), c => red(c));
+            Assert.Equal(secondStaysRed, p.Where((c, i) => inDisc(i % 200, i / 200, 140)).All(c => red(c)));
+        }
+
+        [Theory]
+        [InlineData(true, new object[] { "2026", "3", "14", "Blue" })]
+        [InlineData(false, new object[] { "2026", "3", "14" })]
+        public void TimeStampDrawsLowerRightWithFourOptions(bool drawn, object[] options)
+        {
+            int grey = Color.Gray.ToArgb();
+            Bitmap bitmap = Make(300, 200, (x, y) => Color.Gray);
+            Apply(new TimeStampEffect(), bitmap, 1, options);
+            int[] p = Pixels(bitmap);
+            Assert.Equal(drawn, p.Where((c, i) => i % 300 >= 150 && i / 300 >= 100).Any(c => (c & 255) > (c >> 16 & 255) + 100));
+            Assert.All(p.Where((c, i) => !drawn || (i % 300 < 150 && i / 300 < 100)), c => Assert.Equal(grey, c));
+        }
     }
 }

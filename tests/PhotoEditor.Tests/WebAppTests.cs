@@ -109,6 +109,9 @@ namespace PhotoEditor.Tests
             foreach (string caption in XDocument.Load(Path.Combine(Web, "PhotoEditor", "EffectList.xml")).Descendants("Effect")
                 .Select(e => (string)e.Attribute("TabCaption")).Distinct())
                 Assert.Contains(">" + caption + "</a>", page);
+            // The time stamp's selects are preselected from the sample photo's EXIF date.
+            foreach (var select in new[] { ("year", "2026"), ("month", "3"), ("day", "14") })
+                Assert.Matches("_" + select.Item1 + "Select\">(<option value=\"\\d+\">[^<]*</option>)*<option value=\"" + select.Item2 + "\" selected >", page);
             string src = Regex.Match(page, "<img src=\"(/GraphicsMill/PublicCache/[^\"]+)\"").Groups[1].Value;
             using (Bitmap preview = GetImage(src))
                 Assert.Equal(new Size(640, 480), preview.Size);
@@ -160,6 +163,32 @@ namespace PhotoEditor.Tests
             Dictionary<string, object> result = ApplyEffects(fields, args);
             Assert.Equal(20, Convert.ToInt32(result["width"]));
             saved.ForEach(f => f.Delete());
+        }
+
+        [Fact]
+        public void ExpiredPreviewIsDeletedByTheNextRender()
+        {
+            Dictionary<string, string> fields = HiddenFields(Get("Default.aspx"));
+            DirectoryInfo cache = new DirectoryInfo(Path.Combine(Web, "App_Data", "PhotoEditor", "Cache"));
+            int height = new Random().Next(100000, 999999);
+            Func<List<FileInfo>> render = () =>
+            {
+                List<string> before = cache.GetFiles().Select(f => f.Name).ToList();
+                List<string> args = Params("Invert");
+                args[1] = (height++).ToString();
+                ApplyEffects(fields, args);
+                return cache.GetFiles().Where(f => f.Name.Length == 32 && !before.Contains(f.Name)).ToList();
+            };
+            List<FileInfo> expired = render(), fresh = render();
+            Assert.NotEmpty(expired);
+            Assert.NotEmpty(fresh);
+            double lifeTime = Double.Parse(XDocument.Load(Path.Combine(Web, "web.config")).Descendants("add")
+                .First(e => (string)e.Attribute("key") == "CacheLifeTime").Attribute("value").Value);
+            expired.ForEach(f => File.SetLastAccessTime(f.FullName, DateTime.Now.AddSeconds(-lifeTime - 60)));
+            List<FileInfo> last = render();
+            Assert.All(expired, f => Assert.False(File.Exists(f.FullName)));
+            Assert.All(fresh, f => Assert.True(File.Exists(f.FullName)));
+            fresh.Concat(last).ToList().ForEach(f => f.Delete());
         }
     }
 }
