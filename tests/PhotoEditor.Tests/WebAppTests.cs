@@ -82,6 +82,26 @@ namespace PhotoEditor.Tests
             return Json.Deserialize<Dictionary<string, object>>(response.Substring(response.IndexOf('{')));
         }
 
+        static readonly Random Heights = new Random();
+
+        // Invert alone, with a height of its own: the height entry is not read by the render,
+        // but it is part of the cache key.
+        static List<string> InvertWithNewKey()
+        {
+            List<string> args = Params("Invert");
+            args[1] = Heights.Next(100000, 999999).ToString();
+            return args;
+        }
+
+        // Renders args and returns the files that the render added to the preview cache.
+        static List<FileInfo> CachedBy(Dictionary<string, string> fields, List<string> args)
+        {
+            DirectoryInfo cache = new DirectoryInfo(Path.Combine(Web, "App_Data", "PhotoEditor", "Cache"));
+            List<string> before = cache.GetFiles().Select(f => f.Name).ToList();
+            ApplyEffects(fields, args);
+            return cache.GetFiles().Where(f => f.Name.Length == 32 && !before.Contains(f.Name)).ToList();
+        }
+
         static void AssertSepia(Bitmap bitmap)
         {
             for (int x = 10; x < bitmap.Width; x += bitmap.Width / 7)
@@ -149,13 +169,8 @@ namespace PhotoEditor.Tests
         public void RenderedPreviewIsCachedAndLoadedByKey()
         {
             Dictionary<string, string> fields = HiddenFields(Get("Default.aspx"));
-            List<string> args = Params("Invert");
-            // The height entry is not read by the render, but it is part of the cache key.
-            args[1] = new Random().Next(100000, 999999).ToString();
-            DirectoryInfo cache = new DirectoryInfo(Path.Combine(Web, "App_Data", "PhotoEditor", "Cache"));
-            List<string> before = cache.GetFiles().Select(f => f.Name).ToList();
-            ApplyEffects(fields, args);
-            List<FileInfo> saved = cache.GetFiles().Where(f => f.Name.Length == 32 && !before.Contains(f.Name)).ToList();
+            List<string> args = InvertWithNewKey();
+            List<FileInfo> saved = CachedBy(fields, args);
             Assert.NotEmpty(saved);
             using (Bitmap marker = new Bitmap(20, 10))
                 foreach (FileInfo file in saved)
@@ -169,23 +184,13 @@ namespace PhotoEditor.Tests
         public void ExpiredPreviewIsDeletedByTheNextRender()
         {
             Dictionary<string, string> fields = HiddenFields(Get("Default.aspx"));
-            DirectoryInfo cache = new DirectoryInfo(Path.Combine(Web, "App_Data", "PhotoEditor", "Cache"));
-            int height = new Random().Next(100000, 999999);
-            Func<List<FileInfo>> render = () =>
-            {
-                List<string> before = cache.GetFiles().Select(f => f.Name).ToList();
-                List<string> args = Params("Invert");
-                args[1] = (height++).ToString();
-                ApplyEffects(fields, args);
-                return cache.GetFiles().Where(f => f.Name.Length == 32 && !before.Contains(f.Name)).ToList();
-            };
-            List<FileInfo> expired = render(), fresh = render();
+            List<FileInfo> expired = CachedBy(fields, InvertWithNewKey()), fresh = CachedBy(fields, InvertWithNewKey());
             Assert.NotEmpty(expired);
             Assert.NotEmpty(fresh);
             double lifeTime = Double.Parse(XDocument.Load(Path.Combine(Web, "web.config")).Descendants("add")
                 .First(e => (string)e.Attribute("key") == "CacheLifeTime").Attribute("value").Value);
             expired.ForEach(f => File.SetLastAccessTime(f.FullName, DateTime.Now.AddSeconds(-lifeTime - 60)));
-            List<FileInfo> last = render();
+            List<FileInfo> last = CachedBy(fields, InvertWithNewKey());
             Assert.All(expired, f => Assert.False(File.Exists(f.FullName)));
             Assert.All(fresh, f => Assert.True(File.Exists(f.FullName)));
             fresh.Concat(last).ToList().ForEach(f => f.Delete());
