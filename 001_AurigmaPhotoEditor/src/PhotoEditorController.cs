@@ -360,9 +360,8 @@ namespace Aurigma.PhotoEditor
         {
             get
             {
-                // Only an exact empty string short-circuits here; a null _parameters still reaches
-                // args[0].
-                if (_parameters == "")
+                // Null (the hidden field was not posted) and empty both mean no settings.
+                if (String.IsNullOrEmpty(_parameters))
                     return "";
 
                 List<String> args = Args;
@@ -548,11 +547,12 @@ namespace Aurigma.PhotoEditor
                 {
                     // Only the first frame is read, for its width; the client gets the source
                     // width alongside the displayed bitmap size.
-                    FormatReader formatReader = (FormatReader)FormatManager.CreateFormatReader(ijgConverterImagePanel.SourceImageFileName);
-                    IFrame frame = formatReader.LoadFrame(0);
-                    sourceBitmapWidth = frame.Width;
-                    frame.Dispose();
-                    formatReader.Dispose();
+                    using (FormatReader formatReader = (FormatReader)FormatManager.CreateFormatReader(ijgConverterImagePanel.SourceImageFileName))
+                    {
+                        IFrame frame = formatReader.LoadFrame(0);
+                        sourceBitmapWidth = frame.Width;
+                        frame.Dispose();
+                    }
                 }
 
                 rectangleRubberbandId = ijgConverterImagePanel.RectangleRubberband.ClientID;

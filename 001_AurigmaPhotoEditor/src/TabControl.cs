@@ -208,7 +208,7 @@ namespace Aurigma.PhotoEditor
                     writer.WriteAttribute("class", "PoweredByMessage");
                     writer.Write(" style=\"");
                     writer.WriteStyleAttribute("border", "0px");
-                    writer.WriteStyleAttribute("backgroundColor", "transparent");
+                    writer.WriteStyleAttribute("background-color", "transparent");
                     writer.WriteStyleAttribute("position", "absolute");
                     writer.WriteStyleAttribute("bottom", "0px");
                     writer.WriteStyleAttribute("left", "0px");

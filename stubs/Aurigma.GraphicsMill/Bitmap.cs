@@ -40,7 +40,6 @@ namespace Aurigma.GraphicsMill
     public class Bitmap : IDisposable
     {
         internal System.Drawing.Bitmap Gdi;
-        System.Drawing.Graphics _graphics;
 
         public Bitmap() { }
         public Bitmap(string fileName) { Load(fileName); }
@@ -48,7 +47,8 @@ namespace Aurigma.GraphicsMill
         public Bitmap(Color color, int width, int height, PixelFormat format)
         {
             Gdi = new System.Drawing.Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-            GetGdiplusGraphics().Clear(color.Gdi);
+            using (System.Drawing.Graphics g = GetGdiplusGraphics())
+                g.Clear(color.Gdi);
         }
 
         public int Width { get { return Gdi == null ? 0 : Gdi.Width; } }
@@ -76,10 +76,10 @@ namespace Aurigma.GraphicsMill
 
         public GdiGraphics GetGdiGraphics() { return new GdiGraphics(this); }
 
-        /// <summary>Draws on this bitmap; stays valid until the bitmap is replaced, so callers need not dispose it.</summary>
+        /// <summary>A new graphics that draws on this bitmap; the caller disposes it.</summary>
         public System.Drawing.Graphics GetGdiplusGraphics()
         {
-            return _graphics ?? (_graphics = System.Drawing.Graphics.FromImage(Gdi));
+            return System.Drawing.Graphics.FromImage(Gdi);
         }
 
         public void Draw(Bitmap target, Rectangle destinationRectangle, Rectangle sourceRectangle, CombineMode mode, float opacity, InterpolationMode interpolationMode)
@@ -91,15 +91,8 @@ namespace Aurigma.GraphicsMill
 
         internal void Replace(System.Drawing.Bitmap bitmap)
         {
-            ResetGraphics();
             if (Gdi != null) Gdi.Dispose();
             Gdi = bitmap;
-        }
-
-        internal void ResetGraphics()
-        {
-            if (_graphics != null) _graphics.Dispose();
-            _graphics = null;
         }
 
         internal int[] Pixels() { return Pixels(Gdi); }

@@ -47,7 +47,6 @@ namespace Aurigma.GraphicsMill.Drawing
         void SetResolution(float h, float v)
         {
             Bitmap.Gdi.SetResolution(h > 0 ? h : 96, v > 0 ? v : 96);
-            Bitmap.ResetGraphics();
         }
     }
 
@@ -60,13 +59,15 @@ namespace Aurigma.GraphicsMill.Drawing
         {
             float d = pen.Alignment == PenAlignment.Inset ? pen.Width / 2 : 0;
             using (System.Drawing.Pen p = pen.Gdi())
-                Bitmap.GetGdiplusGraphics().DrawRectangle(p, x + d, y + d, width - 2 * d, height - 2 * d);
+            using (System.Drawing.Graphics g = Bitmap.GetGdiplusGraphics())
+                g.DrawRectangle(p, x + d, y + d, width - 2 * d, height - 2 * d);
         }
 
         public void DrawLine(Pen pen, float x1, float y1, float x2, float y2)
         {
             using (System.Drawing.Pen p = pen.Gdi())
-                Bitmap.GetGdiplusGraphics().DrawLine(p, x1, y1, x2, y2);
+            using (System.Drawing.Graphics g = Bitmap.GetGdiplusGraphics())
+                g.DrawLine(p, x1, y1, x2, y2);
         }
 
         public void DrawLine(Pen pen, Point point1, Point point2) { DrawLine(pen, point1.X, point1.Y, point2.X, point2.Y); }
@@ -74,9 +75,11 @@ namespace Aurigma.GraphicsMill.Drawing
         public void FillRectangle(SolidBrush brush, Rectangle rect)
         {
             using (System.Drawing.SolidBrush b = new System.Drawing.SolidBrush(brush.Color.Gdi))
-                Bitmap.GetGdiplusGraphics().FillRectangle(b, rect);
+            using (System.Drawing.Graphics g = Bitmap.GetGdiplusGraphics())
+                g.FillRectangle(b, rect);
         }
 
-        public void Dispose() { Bitmap.GetGdiplusGraphics().Flush(); }
+        /// <summary>Nothing to release: each call above draws through a graphics of its own.</summary>
+        public void Dispose() { }
     }
 }

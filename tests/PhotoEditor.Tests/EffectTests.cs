@@ -145,6 +145,7 @@ namespace PhotoEditor.Tests
 
         [Theory]
         [InlineData(true, new object[] { "2026", "3", "14", "Blue" })]
+        [InlineData(true, new object[] { "2026", "4", "31", "Blue" })]
         [InlineData(false, new object[] { "2026", "3", "14" })]
         public void TimeStampDrawsLowerRightWithFourOptions(bool drawn, object[] options)
         {

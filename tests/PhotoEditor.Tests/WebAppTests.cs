@@ -141,6 +141,9 @@ namespace PhotoEditor.Tests
         public void SepiaRendersThroughApplyEffectsSavesFullSizeAndRestores()
         {
             Dictionary<string, string> fields = HiddenFields(Get("Default.aspx"));
+            Dictionary<string, string> unposted = new Dictionary<string, string>(fields) { ["Save"] = "Save" };
+            Assert.True(unposted.Remove("PhotoEditorController1_params"));
+            Assert.Contains("Changed: False", Post(unposted));
             Dictionary<string, object> result = ApplyEffects(fields, Params("Sepia"));
             Assert.Equal("", result["result"]);
             using (Bitmap preview = GetImage((string)result["url"]))

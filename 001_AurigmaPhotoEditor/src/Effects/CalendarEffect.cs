@@ -57,6 +57,7 @@ namespace Aurigma.PhotoEditor.Effects
             DrawText(bitmap, Caption(monthNames[month.Month-1]), Color.Green, font, monthRect, StringAlignment.Center);
 
             //Render weekDays
+            font.Dispose();
             font = new Font("", targetRect.Width/8.0f);
             for (int i=0;i<7;i++)
             {
@@ -67,8 +68,9 @@ namespace Aurigma.PhotoEditor.Effects
 
             //Render horizontal line
             using (System.Drawing.Pen pen = new System.Drawing.Pen(Color.Black, 3))
+            using (GdiGraphics graphics = bitmap.GetGdiGraphics())
             {
-                bitmap.GetGdiGraphics().DrawLine((Aurigma.GraphicsMill.Drawing.Pen)pen,
+                graphics.DrawLine((Aurigma.GraphicsMill.Drawing.Pen)pen,
                     new Point(targetRect.Left, Convert.ToInt32(targetRect.Top + lineHeight * 3.0f)),
                     new Point(targetRect.Right, Convert.ToInt32(targetRect.Top + lineHeight * 3.0f)));
             }
@@ -88,6 +90,7 @@ namespace Aurigma.PhotoEditor.Effects
                     curColumn = i;
             }
 
+            font.Dispose();
             font = new Font("", targetRect.Width / 5.0f);
 
             // Stops at the first date that falls in the next month, so month length and leap years
@@ -109,6 +112,7 @@ namespace Aurigma.PhotoEditor.Effects
                 }
                 curDate++;
             }
+            font.Dispose();
         }
 
         private void DrawText(Aurigma.GraphicsMill.Bitmap bitmap, string text, System.Drawing.Color color, System.Drawing.Font font,
@@ -122,9 +126,11 @@ namespace Aurigma.PhotoEditor.Effects
                     drawFormat.Alignment = alignText;
                     drawFormat.LineAlignment = alignText;
                     // Text is drawn through GDI+ so it can be antialiased.
-                    System.Drawing.Graphics g = bitmap.GetGdiplusGraphics();
-                    g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
-                    g.DrawString(text, font, whiteBrush, target, drawFormat);
+                    using (System.Drawing.Graphics g = bitmap.GetGdiplusGraphics())
+                    {
+                        g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
+                        g.DrawString(text, font, whiteBrush, target, drawFormat);
+                    }
                 }
             }
         }
@@ -141,8 +147,11 @@ namespace Aurigma.PhotoEditor.Effects
         public override void Apply(Aurigma.GraphicsMill.Bitmap bitmap, float resizeFactor, System.Collections.ArrayList options)
 		{
             // A low resolution lowers the pixel size of point-sized fonts drawn afterwards.
-            bitmap.GetGdiGraphics().VerticalResolution = 28;
-            bitmap.GetGdiGraphics().HorizontalResolution = 28;
+            using (GdiGraphics graphics = bitmap.GetGdiGraphics())
+            {
+                graphics.VerticalResolution = 28;
+                graphics.HorizontalResolution = 28;
+            }
 
             // True when the photo is taller than wide; then the months run in rows along the top
             // and bottom, otherwise in columns down the sides.
@@ -185,15 +194,18 @@ namespace Aurigma.PhotoEditor.Effects
             // margin.
             if (calendarIsLandscape)
             {
-                borderRect = new Rectangle(0, 0, bitmap.Width, singleCalendarSizePix + paddingSize);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
-                borderRect = new Rectangle(0, bitmap.Height - singleCalendarSizePix - paddingSize, bitmap.Width, singleCalendarSizePix + paddingSize);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
+                using (GdiGraphics graphics = bitmap.GetGdiGraphics())
+                {
+                    borderRect = new Rectangle(0, 0, bitmap.Width, singleCalendarSizePix + paddingSize);
+                    graphics.FillRectangle(clearBrush, borderRect);
+                    borderRect = new Rectangle(0, bitmap.Height - singleCalendarSizePix - paddingSize, bitmap.Width, singleCalendarSizePix + paddingSize);
+                    graphics.FillRectangle(clearBrush, borderRect);
 
-                borderRect = new Rectangle(0, 0, borderSize, bitmap.Height);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
-                borderRect = new Rectangle(bitmap.Width - borderSize, 0, borderSize, bitmap.Height);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
+                    borderRect = new Rectangle(0, 0, borderSize, bitmap.Height);
+                    graphics.FillRectangle(clearBrush, borderRect);
+                    borderRect = new Rectangle(bitmap.Width - borderSize, 0, borderSize, bitmap.Height);
+                    graphics.FillRectangle(clearBrush, borderRect);
+                }
 
                 RectangleF rect = new RectangleF(0, singleCalendarSizePix + paddingSize, borderSize, bitmap.Height - 2 * (singleCalendarSizePix + paddingSize));
                 DrawYear(bitmap, first.ToString(), rect, StringAlignment.Near);
@@ -203,15 +215,18 @@ namespace Aurigma.PhotoEditor.Effects
             }
             else
             {
-                borderRect = new Rectangle(0, 0, singleCalendarSizePix + paddingSize, bitmap.Height);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
-                borderRect = new Rectangle(bitmap.Width - singleCalendarSizePix - paddingSize, 0, singleCalendarSizePix + paddingSize, bitmap.Height);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
+                using (GdiGraphics graphics = bitmap.GetGdiGraphics())
+                {
+                    borderRect = new Rectangle(0, 0, singleCalendarSizePix + paddingSize, bitmap.Height);
+                    graphics.FillRectangle(clearBrush, borderRect);
+                    borderRect = new Rectangle(bitmap.Width - singleCalendarSizePix - paddingSize, 0, singleCalendarSizePix + paddingSize, bitmap.Height);
+                    graphics.FillRectangle(clearBrush, borderRect);
 
-                borderRect = new Rectangle(0, 0, bitmap.Width, borderSize);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
-                borderRect = new Rectangle(0, bitmap.Height - borderSize, bitmap.Width, borderSize);
-                bitmap.GetGdiGraphics().FillRectangle(clearBrush, borderRect);
+                    borderRect = new Rectangle(0, 0, bitmap.Width, borderSize);
+                    graphics.FillRectangle(clearBrush, borderRect);
+                    borderRect = new Rectangle(0, bitmap.Height - borderSize, bitmap.Width, borderSize);
+                    graphics.FillRectangle(clearBrush, borderRect);
+                }
 
                 RectangleF rect = new RectangleF(singleCalendarSizePix + paddingSize, 0, bitmap.Width - 2 * (singleCalendarSizePix + paddingSize), borderSize);
                 DrawYear(bitmap, first.ToString(), rect, StringAlignment.Near);

@@ -28,30 +28,33 @@ namespace Aurigma.PhotoEditor.Effects
             using (System.Drawing.Bitmap bmpBorder = new System.Drawing.Bitmap(bitmap.Width, bitmap.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
             {
                 using (Graphics g = Graphics.FromImage(bmpBorder))
+                using (SolidBrush brush = new SolidBrush(System.Drawing.Color.FromArgb(255, 0, 0, 0)))
                 {
                     // An opaque black rectangle inset by the border width makes the glow grow
                     // outward into a transparent frame.
-                    g.FillRectangle(new SolidBrush(System.Drawing.Color.FromArgb(255, 0, 0, 0)), borderWidth, borderWidth, bmpBorder.Width - 2 * borderWidth, bmpBorder.Height - 2 * borderWidth);
+                    g.FillRectangle(brush, borderWidth, borderWidth, bmpBorder.Width - 2 * borderWidth, bmpBorder.Height - 2 * borderWidth);
                     using (Aurigma.GraphicsMill.Bitmap bitmapBorder = new Aurigma.GraphicsMill.Bitmap(bmpBorder))
                     {
                         bitmapBorder.Transforms.Glow(RgbColor.Blue, 5, borderWidth, false);
 
                         bitmapBorder.Channels.DiscardAlpha(RgbColor.White);
 
-                        Combiner bitmapCombiner = new Combiner(bitmap, CombineMode.Normal, 1.0F);
-                        // The photo's inner area is copied into the border bitmap, so the glow
-                        // appears only in the frame.
-                        bitmapCombiner.DestinationRectangle = new RectangleF(borderWidth, borderWidth, bitmap.Width - borderWidth * 2, bitmap.Height - borderWidth * 2);
-                        bitmapCombiner.SourceRectangle = new RectangleF(borderWidth, borderWidth, bitmap.Width - borderWidth * 2, bitmap.Height - borderWidth * 2);
-                        bitmapCombiner.ApplyTransform(bitmapBorder);
+                        using (Combiner bitmapCombiner = new Combiner(bitmap, CombineMode.Normal, 1.0F))
+                        {
+                            // The photo's inner area is copied into the border bitmap, so the glow
+                            // appears only in the frame.
+                            bitmapCombiner.DestinationRectangle = new RectangleF(borderWidth, borderWidth, bitmap.Width - borderWidth * 2, bitmap.Height - borderWidth * 2);
+                            bitmapCombiner.SourceRectangle = new RectangleF(borderWidth, borderWidth, bitmap.Width - borderWidth * 2, bitmap.Height - borderWidth * 2);
+                            bitmapCombiner.ApplyTransform(bitmapBorder);
 
-                        // Converted to premultiplied BGRA before being combined back over the
-                        // whole photo. Empty rectangles mean the full bitmap.
-                        bitmapBorder.ColorManagement.Convert(PixelFormat.Bgra32ColorBgraPre);
-                        bitmapCombiner.SourceBitmap = bitmapBorder;
-                        bitmapCombiner.DestinationRectangle = new RectangleF();
-                        bitmapCombiner.SourceRectangle = new RectangleF();
-                        bitmapCombiner.ApplyTransform(bitmap);       
+                            // Converted to premultiplied BGRA before being combined back over the
+                            // whole photo. Empty rectangles mean the full bitmap.
+                            bitmapBorder.ColorManagement.Convert(PixelFormat.Bgra32ColorBgraPre);
+                            bitmapCombiner.SourceBitmap = bitmapBorder;
+                            bitmapCombiner.DestinationRectangle = new RectangleF();
+                            bitmapCombiner.SourceRectangle = new RectangleF();
+                            bitmapCombiner.ApplyTransform(bitmap);
+                        }
                     }
                 }
             }

@@ -22,7 +22,7 @@ namespace Aurigma.PhotoEditor.Effects
 
         string ConvertToJavaScriptString(string str)
         {
-            str.Replace('"', '\'');
+            str = str.Replace('"', '\'');
             return str;
         }
 

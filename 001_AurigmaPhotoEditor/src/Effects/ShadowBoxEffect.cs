@@ -49,12 +49,14 @@ namespace Aurigma.PhotoEditor.Effects
                     layerTransforms.Draw(bitmap, rightRect, rightRect, CombineMode.Copy, 1.0F, InterpolationMode.Low);
                 }
 
-                GdiGraphics myGraphics = bitmap.GetGdiGraphics();
-                // The same pen, now white, clears the top and left edges so the shadow shows only
-                // on two sides.
-                p.Color = RgbColor.White;
-                myGraphics.DrawLine(p, 0, 0, bitmap.Width - 1, 0);
-                myGraphics.DrawLine(p, 0, 0, 0, bitmap.Height - 1);
+                using (GdiGraphics myGraphics = bitmap.GetGdiGraphics())
+                {
+                    // The same pen, now white, clears the top and left edges so the shadow shows
+                    // only on two sides.
+                    p.Color = RgbColor.White;
+                    myGraphics.DrawLine(p, 0, 0, bitmap.Width - 1, 0);
+                    myGraphics.DrawLine(p, 0, 0, 0, bitmap.Height - 1);
+                }
             }
         }
     }

@@ -52,9 +52,11 @@ namespace Aurigma.PhotoEditor.Effects
           // corner.
           sf.LineAlignment = alignText;
 
-          System.Drawing.Graphics gr = bitmap.GetGdiplusGraphics();
-          gr.TextRenderingHint = TextRenderingHint.AntiAlias;
-          gr.DrawString(text, font, brush, target, sf);
+          using (System.Drawing.Graphics gr = bitmap.GetGdiplusGraphics())
+          {
+            gr.TextRenderingHint = TextRenderingHint.AntiAlias;
+            gr.DrawString(text, font, brush, target, sf);
+          }
         }
       }
     }
@@ -93,24 +95,26 @@ namespace Aurigma.PhotoEditor.Effects
             break;
         }
 
-        // Throws if the client sends a day that the month lacks, such as 31 for a 30-day month,
-        // because the day list always offers 1 to 31.
-        DateTime date = new DateTime(year, month, day);
+        // The day list always offers 1 to 31, so a day that the month lacks, such as 31 for a
+        // 30-day month, gives the month's last day.
+        DateTime date = new DateTime(year, month, Math.Min(day, DateTime.DaysInMonth(year, month)));
         // Font size scales with the shorter side: a 3000x2000 photo gives 2000 / 15 = 133.3, so
         // the inset is 133 px and the font is about 200.
         float fontSize = (float)Math.Min(bitmap.Width, bitmap.Height) / 15;
         int inflateSize = Convert.ToInt32(fontSize);
 
-        ((UnitConverterObject)(bitmap.GetGdiGraphics())).VerticalResolution = 28f;
-        ((UnitConverterObject)(bitmap.GetGdiGraphics())).HorizontalResolution = 28f;
+        using (GdiGraphics graphics = bitmap.GetGdiGraphics())
+        {
+          ((UnitConverterObject)graphics).VerticalResolution = 28f;
+          ((UnitConverterObject)graphics).HorizontalResolution = 28f;
+        }
 
         // Text box inset by the font size on every side, which keeps the stamp away from the
         // edges.
         RectangleF target = new RectangleF(inflateSize, inflateSize, bitmap.Width - 2 * inflateSize, bitmap.Height - 2 * inflateSize);
 
-        System.Drawing.Font arial = new System.Drawing.Font(_caption, fontSize * 1.5F, System.Drawing.FontStyle.Bold);
-
-        DrawText(bitmap, date.ToShortDateString(), drawingColor, arial, target, StringAlignment.Far);
+        using (System.Drawing.Font arial = new System.Drawing.Font(_caption, fontSize * 1.5F, System.Drawing.FontStyle.Bold))
+          DrawText(bitmap, date.ToShortDateString(), drawingColor, arial, target, StringAlignment.Far);
       }
     }
 
