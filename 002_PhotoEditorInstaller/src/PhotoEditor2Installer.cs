@@ -54,7 +54,8 @@ namespace PhotoEditorInstaller {
                 psi.CreateNoWindow = true;
                 psi.UseShellExecute = false;
 
-                System.Diagnostics.Process proc = System.Diagnostics.Process.Start(psi);
+                using (System.Diagnostics.Process proc = System.Diagnostics.Process.Start(psi))
+                    proc.WaitForExit();
             }
 
             StreamWriter log = new StreamWriter("Installation.log");
@@ -75,7 +76,8 @@ namespace PhotoEditorInstaller {
                 Assembly asm = Assembly.GetExecutingAssembly();
                 XmlDocument doc = new XmlDocument();
 
-                doc.Load(asm.GetManifestResourceStream(asm.GetName().Name + ".web.config"));
+                using (Stream stream = asm.GetManifestResourceStream(asm.GetName().Name + ".web.config"))
+                    doc.Load(stream);
 
                 string[] appSettingAncestors = { "Aurigma.GraphicsMill.AjaxControls", "Aurigma.PhotoEditor" };
                 string[] keys = { "ClientScriptsLocation", "RelativePublicCachePath", "RelativePrivateCachePath", "EffectListFileName", "PhotoEditorLocation", "CacheLocation" };
@@ -123,7 +125,7 @@ namespace PhotoEditorInstaller {
                     DirectoryInfo di = new DirectoryInfo(targetDir + targetSubDir);
                     // The new rules are only applied when SetAccessControl writes this descriptor
                     // back.
-                    System.Security.AccessControl.DirectorySecurity security = di.GetAccessControl(System.Security.AccessControl.AccessControlSections.Group);
+                    System.Security.AccessControl.DirectorySecurity security = di.GetAccessControl(System.Security.AccessControl.AccessControlSections.Access);
                     bool aspnetIsFound = true;
                     bool networkServiceIsFound = true;
 
